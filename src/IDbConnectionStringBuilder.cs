@@ -1,0 +1,6 @@
+namespace QuareFen.Storage.SQLite;
+
+public interface IDbConnectionStringBuilder
+{
+    string GetConnectionString(string path, ConnectionOptions options);
+}

@@ -1,0 +1,6 @@
+namespace QuareFen.Storage.SQLite.Migrations;
+
+public interface IMigrationService
+{
+    MigrationResult MigrateToLatest(IDatabaseDefinition databaseDefinition);
+}

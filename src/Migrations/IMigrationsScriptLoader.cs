@@ -1,0 +1,6 @@
+namespace QuareFen.Storage.SQLite.Migrations;
+
+public interface IMigrationsScriptLoader
+{
+    string LoadScript(Migration migration);
+}
