@@ -1,0 +1,1 @@
+INSERT INTO Item (Name) VALUES ('apple'), ('pear'), ('plum');
