@@ -1,5 +1,6 @@
 using System;
 using System.Data.SQLite;
+using System.IO;
 using QuareFen.Storage.SQLite.Migrations;
 using QuareFen.Storage.SQLite.Migrations.ResultHandling;
 using Xunit;
@@ -85,6 +86,18 @@ public class MigrationTests : DatabaseTest
 
         Assert.Equal(2L, Scalar(this.ConnectionString("a.db"), "PRAGMA user_version;"));
         Assert.Equal(2L, Scalar(this.ConnectionString("b.db"), "PRAGMA user_version;"));
+    }
+
+    [Fact]
+    public void ExecutorValidatesEveryDefinitionBeforeMigrating()
+    {
+        var provider = new TestDefinitionsProvider(
+            this.Define("a.db", Chain), this.Define("b.db", Chain[0], new Migration(2, 3, "M", "2.sql")));
+
+        var error = Assert.Throws<InvalidOperationException>(() => new MigrationsExecutor(this.Service(), provider).Migrate());
+
+        Assert.Contains("higher than 1", error.Message);
+        Assert.False(File.Exists(Path.Combine(this.folder, "a.db")));
     }
 
     [Fact]

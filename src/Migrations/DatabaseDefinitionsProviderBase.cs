@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace QuareFen.Storage.SQLite.Migrations;
 
@@ -8,5 +10,27 @@ public abstract class DatabaseDefinitionsProviderBase : IDatabaseDefinitionsProv
     
     public void ValidateMigrationDefinitions()
     {
+        foreach (var databaseDefinition in GetDatabaseDefinitions())
+        {
+            var migrationDefinitions = databaseDefinition.GetMigrationDefinitions().GetMigrations();
+            var latestVersion = migrationDefinitions.Max(m => m.TargetVersion);
+            var currentVersion = 0;
+
+            while (currentVersion < latestVersion)
+            {
+                var migration = migrationDefinitions
+                    .Where(m => m.SourceVersion == currentVersion)
+                    .OrderByDescending(m => m.TargetVersion)
+                    .FirstOrDefault();
+
+                if (migration == null)
+                {
+                    throw new InvalidOperationException(
+                        $"Could not find Migration that targets a version higher than {currentVersion}.");
+                }
+
+                currentVersion = migration.TargetVersion;
+            }
+        }
     }
 }
