@@ -2,7 +2,6 @@ using System;
 using System.Data.SQLite;
 using System.IO;
 using QuareFen.Storage.SQLite.Migrations;
-using QuareFen.Storage.SQLite.Migrations.ResultHandling;
 using Xunit;
 
 namespace QuareFen.Storage.SQLite.Tests;
