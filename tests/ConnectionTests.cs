@@ -4,7 +4,6 @@ using LinqToDB;
 using LinqToDB.Data;
 using LinqToDB.DataProvider.SQLite;
 using QuareFen.Storage.SQLite.Implementation;
-using QuareFen.Storage.SQLite.Migrations;
 using Xunit;
 
 namespace QuareFen.Storage.SQLite.Tests;
@@ -43,7 +42,7 @@ public class ConnectionTests : DatabaseTest
     [Fact]
     public void DataConnectionFromFactoryReadsMigratedRows()
     {
-        var definition = this.Define("a.db", new Migration(0, 1, "M", "1.sql"), new Migration(1, 2, "M", "2.sql"));
+        var definition = this.Define("a.db", Chain);
         this.Service().MigrateToLatest(definition);
         var factory = new DbContextFactory<DataConnection>(() => new DataConnection(
             new DataOptions().UseSQLite(definition.GetConnectionString(), SQLiteProvider.System)));

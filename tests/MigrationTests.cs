@@ -8,8 +8,6 @@ namespace QuareFen.Storage.SQLite.Tests;
 
 public class MigrationTests : DatabaseTest
 {
-    private static readonly Migration[] Chain = [new Migration(0, 1, "M", "1.sql"), new Migration(1, 2, "M", "2.sql")];
-
     [Fact]
     public void MigrateToLatestAppliesChainOnceOnNewDatabase()
     {

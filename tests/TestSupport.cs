@@ -13,6 +13,8 @@ namespace QuareFen.Storage.SQLite.Tests;
 /// <summary>A temporary folder of database files, and the scripts the tests migrate with.</summary>
 public abstract class DatabaseTest : IDisposable
 {
+    protected static readonly Migration[] Chain = [new Migration(0, 1, "M", "1.sql"), new Migration(1, 2, "M", "2.sql")];
+
     protected readonly string folder = Directory.CreateTempSubdirectory().FullName;
     protected readonly TestLogger logger = new();
     protected readonly TestScriptLoader loader = new(new Dictionary<string, string>
