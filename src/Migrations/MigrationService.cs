@@ -53,9 +53,8 @@ public class MigrationService(
 
     protected int GetLatestVersion(IDatabaseDefinition dbDefinition)
     {
-        var latestMigration = dbDefinition.GetMigrationDefinitions().GetMigrations()
+        return dbDefinition.GetMigrationDefinitions().GetMigrations()
                                 .Max(m => m.TargetVersion);
-        return latestMigration;
     }
 
     /// <summary>
