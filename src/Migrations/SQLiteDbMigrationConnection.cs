@@ -48,13 +48,10 @@ internal class SQLiteDbMigrationConnection : IDbMigrationConnection
     public int GetDbVersion()
     {
         // Set and read db version: https://www.sqlite.org/pragma.html#pragma_schema_version
-        int version = 0;
         using (var command = new SQLiteCommand("PRAGMA user_version;", this.connection))
         {
-            version = (int)(long)command.ExecuteScalar();
+            return (int)(long)command.ExecuteScalar();
         }
-
-        return version;
     }
 
     public void ExecuteScripts(IEnumerable<string> scripts, IDbTransaction transaction)
